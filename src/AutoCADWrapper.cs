@@ -99,4 +99,21 @@ namespace AutoCADWrapper
 			return attributes;
 		}
 	}
+
+	public class Entity
+	{
+		#region Private properties
+		private dynamic _entity;
+		#endregion
+
+		public Entity(dynamic entity)
+		{
+			if (entity == null)
+			{
+				throw new ArgumentException("Parameter entity can't be null.", "entity");
+			}
+
+			_entity = entity;
+		}
+	}
 }
