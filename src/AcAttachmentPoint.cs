@@ -1,8 +1,6 @@
 namespace AutoCADWrapper
 {
-    /// <summary>
-    /// AutoCAD's MText attachment points, with their automation values.
-    /// </summary>
+    // AutoCAD's MText attachment points, with their automation values.
     public enum AcAttachmentPoint
     {
         acAttachmentPointTopLeft = 1,

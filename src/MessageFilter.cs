@@ -4,8 +4,7 @@ using System.Runtime.InteropServices;
 namespace AutoCADWrapper
 {
     /// <summary>
-    /// COM message filter: calls that AutoCAD rejects while it is busy are retried instead of
-    /// failing. Register and Revoke need Windows' COM runtime (ole32).
+    /// Retries the calls that AutoCAD rejects while it is busy. Needs Windows' COM (ole32).
     /// </summary>
     public class MessageFilter : IOleMessageFilter
     {
@@ -15,14 +14,12 @@ namespace AutoCADWrapper
 
         public static void Register()
         {
-            IOleMessageFilter oldFilter;
-            CoRegisterMessageFilter(new MessageFilter(), out oldFilter);
+            CoRegisterMessageFilter(new MessageFilter(), out _);
         }
 
         public static void Revoke()
         {
-            IOleMessageFilter oldFilter;
-            CoRegisterMessageFilter(null, out oldFilter);
+            CoRegisterMessageFilter(null, out _);
         }
 
         public int HandleInComingCall(int dwCallType, IntPtr hTaskCaller, int dwTickCount, IntPtr lpInterfaceInfo)
@@ -30,18 +27,10 @@ namespace AutoCADWrapper
             return SERVERCALL_ISHANDLED;
         }
 
-        /// <summary>
-        /// Returns 99 (retry after 99 ms) for a call rejected with SERVERCALL_RETRYLATER, -1
-        /// (cancel) for any other rejection.
-        /// </summary>
         public int RetryRejectedCall(IntPtr hTaskCallee, int dwTickCount, int dwRejectType)
         {
-            if (dwRejectType == SERVERCALL_RETRYLATER)
-            {
-                return 99;
-            }
-
-            return -1;
+            // Retries after 99 ms, or cancels (-1).
+            return dwRejectType == SERVERCALL_RETRYLATER ? 99 : -1;
         }
 
         public int MessagePending(IntPtr hTaskCallee, int dwTickCount, int dwPendingType)
