@@ -124,8 +124,6 @@ namespace AutoCADWrapper
             // Y at index 1.
             mText.GetBoundingBox(out min, out max);
 
-            double minX = ((double[])min)[0];
-            double maxX = ((double[])max)[0];
             double minY = ((double[])min)[1];
             double maxY = ((double[])max)[1];
 
